@@ -470,7 +470,7 @@ namespace ExplorerSupporter
 
                 // Minimizing first makes a minimized placement take effect for a window that is
                 // currently shown.
-                if (pos.showCmd == ShowWindowCommands.ShowMinimized)
+                if (pos.showCmd == ShowWindowCommands.SHOWMINIMIZED)
                 {
                     window.Minimize();
                 }

@@ -14,11 +14,11 @@ namespace ExplorerSupporter
             WindowLongParams style = item.WindowLongParams;
             // HasFlag needs both bits; WS_CAPTION contains WS_DLGFRAME, so this tests for a
             // caption.
-            if (style.STYLE.HasFlag(WindowStyles.WS_CAPTION | WindowStyles.WS_DLGFRAME))
+            if (style.STYLE.HasFlag(WindowStyles.CAPTION | WindowStyles.DLGFRAME))
             {
                 // A full overlapped style is a normal folder window; a captioned window without it
                 // is a dialog-like explorer window.
-                if (style.STYLE.HasFlag(WindowStyles.WS_OVERLAPPEDWINDOW))
+                if (style.STYLE.HasFlag(WindowStyles.OVERLAPPEDWINDOW))
                 {
                     return ExplorerType.NormalWindow;
                 }

@@ -74,7 +74,7 @@ namespace ExplorerSupporter
         {
             var handle = this.ToHandle();
             // Adds a resizable frame so the window can be sized by its edges.
-            var style = GetWindowLongWindowStyles(handle) | WindowStyles.WS_THICKFRAME;
+            var style = GetWindowLongWindowStyles(handle) | WindowStyles.THICKFRAME;
             SetWindowLongWindowStyles(handle, style);
         }
 

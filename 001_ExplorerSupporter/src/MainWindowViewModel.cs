@@ -10,16 +10,16 @@ namespace ExplorerSupporter
     /// </summary>
     public class MainWindowViewModel
     {
-        public ViewWindowObjectCollection Items { get; set; }
+        public ViewWindowObjectCollection Items { get; set; } = new ViewWindowObjectCollection();
 
-        public ViewWindowObjectCollection ExecProcs { get; set; }
+        public ViewWindowObjectCollection ExecProcs { get; set; } = new ViewWindowObjectCollection();
 
-        public QuickAccessCollection QuickAccess { get; set; }
+        public QuickAccessCollection QuickAccess { get; set; } = new QuickAccessCollection();
 
-        public NotifyStringCollection ClipboardDirectories { get; set; }
+        public NotifyStringCollection ClipboardDirectories { get; set; } = new NotifyStringCollection();
 
-        public NotifyStringCollection ClipboardFiles { get; set; }
+        public NotifyStringCollection ClipboardFiles { get; set; } = new NotifyStringCollection();
 
-        public OpenHistoryCollection OpenHistory { get; set; }
+        public OpenHistoryCollection OpenHistory { get; set; } = new OpenHistoryCollection(20);
     }
 }

@@ -88,7 +88,7 @@ namespace ExplorerSupporter
             // Case-sensitive; only this exact spelling maps to the download folder.
             if (val == "[Download]")
             {
-                return Shell32.SHGetKnownFolderPath(Shell32.KnownFolder.DOWNLOADS);
+                return Shell32.SHGetKnownFolderPath(Shell32.KnownFolder.Download);
             }
             // Strips the brackets, e.g. "[Desktop]" becomes "Desktop"; unknown names expand to an
             // empty string.

@@ -557,7 +557,9 @@ namespace Veldadex.Utils
                         break;
 
                     case Line.LineType.KeyValue:
-                        if (itr.Value.Key == key)
+                        // The first line met going backward is the key's last line in this
+                        // section; earlier lines of the same key do not replace it.
+                        if (itr.Value.Key == key && lastValidSection == null)
                         {
                             lastValidSection = itr.Value;
                         }
