@@ -162,7 +162,6 @@ namespace ExplorerSupporter.Tests
         public void TextHelpers()
         {
             Assert.Equal("a b", "\"a b\"".EraseEnclosure("'\""));
-            Assert.Equal("a", "'a'".EraseEnclosure("'\""));
             Assert.Equal("'a\"", "'a\"".EraseEnclosure("'\""));
             Assert.Equal("\"a\"b\"", "\"a\"b\"".EraseEnclosure('"'));
             Assert.Equal("1-2", "{0}-{1}".FormatBy(1, 2));

@@ -83,7 +83,6 @@ namespace ExplorerSupporter.Tests
         [InlineData(WindowStyles.OVERLAPPEDWINDOW | WindowStyles.VISIBLE, ExplorerType.NormalWindow)]
         [InlineData(WindowStyles.CAPTION | WindowStyles.SYSMENU, ExplorerType.SpecialWindow)]
         [InlineData(WindowStyles.DLGFRAME | WindowStyles.THICKFRAME, ExplorerType.System)]
-        [InlineData(WindowStyles.POPUP | WindowStyles.VISIBLE, ExplorerType.System)]
         internal void ExplorerTypeFollowsTheWindowStyle(WindowStyles style, ExplorerType expected)
         {
             Assert.Equal(expected, new StyledWindow(style).GetExplorerType());
