@@ -261,8 +261,8 @@ namespace ExplorerSupporter
             // GetFiles matches a three-letter extension pattern against longer extensions too, so
             // the exact extension is checked again.
             string ext = Path.GetExtension(this.QuickAccessFileName);
-            // Sorted by path so groups appear in a stable order; All still runs every file because
-            // the Select has no early exit until a false.
+            // Sorted by path so groups appear in a stable order; ToArray runs every file before All
+            // looks for a false.
             bool allSucceed = Directory.GetFiles(this.StartupDir, this.QuickAccessFileName)
                 .Where(path => Path.GetExtension(path) == ext)
                 .OrderBy(path => path)
@@ -290,6 +290,7 @@ namespace ExplorerSupporter
 
                     return succeed;
                 })
+                .ToArray()
                 .All(succeed => succeed);
 
             if (this.DataContext.QuickAccess.Count > 0)

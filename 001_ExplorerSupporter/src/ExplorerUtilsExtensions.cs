@@ -14,11 +14,12 @@ namespace ExplorerSupporter
         public static bool IsExplorerFolderWindow(this WindowObject obj)
         {
             WindowLongParams style = obj.WindowLongParams;
-            // Exact style and extended style of a folder window; any extra flag, such as a
-            // maximized window's, fails the match.
+            // Exact style and extended style of a folder window; the maximized and minimized flags
+            // are ignored.
             const uint styleValue = 349110272;
             const uint exStyleValue = 256;
-            return (uint)style.STYLE == styleValue && (uint)style.EXSTYLE == exStyleValue;
+            return ((uint)style.STYLE & ~(uint)(WindowStyles.MAXIMIZE | WindowStyles.MINIMIZE)) == styleValue
+                && (uint)style.EXSTYLE == exStyleValue;
         }
 
         public static string ToExplorerPath(this string path)
@@ -26,14 +27,14 @@ namespace ExplorerSupporter
             // Null and empty come back unchanged.
             if (path == null || path == "") { return path; }
 
-            // A non-folder path is cut to its parent; for a root GetDirectoryName gives null and
-            // the Replace below throws.
-            string directory = Directory.Exists(path) ? path : Path.GetDirectoryName(path);
+            // A non-folder path is cut to its parent; a root has none and is kept.
+            string directory = Directory.Exists(path) ? path : Path.GetDirectoryName(path) ?? path;
             if (directory == "") { return directory;}
 
-            // Forward slashes become backslashes and one doubled backslash pair collapses, so a
-            // leading network double backslash becomes single.
-            directory = directory.Replace('/', '\\').Replace("\\\\", "\\");
+            // Forward slashes become backslashes and doubled backslashes collapse after the first
+            // character, so a leading network double backslash stays.
+            directory = directory.Replace('/', '\\');
+            directory = directory.Substring(0, 1) + directory.Substring(1).Replace("\\\\", "\\");
 
             if (directory.LastOrDefault() != '\\')
             {

@@ -412,7 +412,7 @@ namespace ExplorerSupporter
                 // スクロール位置 / Select
                 DataContext.Items.LastOrDefault()?.Chain(item => this.windowListBox.ScrollIntoView(item));
                 appends.Take(this.newExplorerCount).ForEach(item => item.IsSelected = true);
-                this.newExplorerCount -= appends.Length + removes.Length;
+                this.newExplorerCount -= appends.Length;
                 if (this.newExplorerCount < 0)
                 {
                     this.newExplorerCount = 0;

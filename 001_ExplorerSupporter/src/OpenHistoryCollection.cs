@@ -18,7 +18,7 @@ namespace ExplorerSupporter
                 capacity = value;
                 // Lowering the capacity trims from the end; zero or a negative value empties the
                 // list.
-                while (Count > capacity)
+                while (Count > Math.Max(capacity, 0))
                 {
                     RemoveAt(Count - 1);
                 }

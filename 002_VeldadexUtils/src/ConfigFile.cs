@@ -769,10 +769,9 @@ namespace Veldadex.Utils
         private static string DecodeControlChars(this string src)
         {
             return System.Text.RegularExpressions.Regex.Replace(
-                        src, @"\\\[[0-9A-F]{2}\]",
-                        s => ((char)byte.Parse(s.Value.Substring(2, 2),
-                                        System.Globalization.NumberStyles.HexNumber)).ToString())
-                   .Replace("\\\\", "\\");
+                        src, @"\\\\|\\\[[0-9A-F]{2}\]",
+                        s => s.Value == @"\\" ? @"\" : ((char)byte.Parse(s.Value.Substring(2, 2),
+                                        System.Globalization.NumberStyles.HexNumber)).ToString());
         }
     }
 

@@ -249,6 +249,10 @@ namespace ExplorerSupporter.Tests
             item.Value = "b";
             items.Remove(item);
             item.Value = "c";
+            var cleared = new NotifyString("d");
+            items.Add(cleared);
+            items.Clear();
+            cleared.Value = "e";
 
             Assert.Equal(new[] { "b" }, items.Relayed);
         }

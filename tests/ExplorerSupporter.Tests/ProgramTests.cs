@@ -34,6 +34,17 @@ namespace ExplorerSupporter.Tests
         }
 
         [Fact]
+        public void ExplorerPathIsTheFolderEndingInABackslash()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "ExplorerPath").TrimStart('/');
+            Directory.CreateDirectory("/" + folder);
+            string expected = "\\" + folder.Replace('/', '\\') + "\\";
+
+            Assert.Equal("\\" + expected, ("//" + folder).ToExplorerPath());
+            Assert.Equal(expected, ("/" + folder + "/file.txt").ToExplorerPath());
+        }
+
+        [Fact]
         public void OpenHistoryKeepsEachPathOnceNewestFirstWithinCapacity()
         {
             var history = new OpenHistoryCollection(3);

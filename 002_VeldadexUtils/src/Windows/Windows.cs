@@ -18,7 +18,7 @@ using System.Windows.Data;
 namespace Veldadex.Utils.Windows {
     /// <summary>
     /// Relays PropertyChanged from items it holds, unhooking removed items. Reset does not supply
-    /// OldItems, so Clear leaves the old items hooked.
+    /// OldItems, so Clear unhooks the items itself.
     /// </summary>
     public class ObservableItemCollection<T> : ObservableCollection<T> where T : class, INotifyPropertyChanged {
         public ObservableItemCollection() {
@@ -34,6 +34,13 @@ namespace Veldadex.Utils.Windows {
                     }
                 }
             };
+        }
+
+        protected override void ClearItems() {
+            foreach (T item in this) {
+                item.PropertyChanged -= this.OnItemPropertyChanged;
+            }
+            base.ClearItems();
         }
 
         /// <summary>
