@@ -16,10 +16,10 @@ namespace ExplorerSupporter
             WindowLongParams style = obj.WindowLongParams;
             // Exact style and extended style of a folder window; the maximized and minimized flags
             // are ignored.
-            const uint styleValue = 349110272;
-            const uint exStyleValue = 256;
-            return ((uint)style.STYLE & ~(uint)(WindowStyles.MAXIMIZE | WindowStyles.MINIMIZE)) == styleValue
-                && (uint)style.EXSTYLE == exStyleValue;
+            const WindowStyles styleValue = WindowStyles.VISIBLE | WindowStyles.CLIPSIBLINGS | WindowStyles.OVERLAPPEDWINDOW;
+            const ExWindowStyles exStyleValue = ExWindowStyles.WINDOWEDGE;
+            return (style.STYLE & ~(WindowStyles.MAXIMIZE | WindowStyles.MINIMIZE)) == styleValue
+                && style.EXSTYLE == exStyleValue;
         }
 
         public static string ToExplorerPath(this string path)

@@ -308,7 +308,7 @@ namespace ExplorerSupporter
 
         private void OpenFolderOnClipboardMenuItem_Item_Click(object sender, ExecutedRoutedEventArgs e)
         {
-            Core.OpenNewExplorer((string)(e.Parameter as NotifyString), true);
+            Core.OpenNewExplorer(e.Parameter as NotifyString, true);
         }
 
         private void OpenFileOnClipboardMenuItem_MouseDoubleClick(object sender, RoutedEventArgs e)
@@ -318,11 +318,11 @@ namespace ExplorerSupporter
 
         private void OpenFileOnClipboardMenuItem_Item_Click(object sender, ExecutedRoutedEventArgs e)
         {
-            Core.OpenFile((string)(e.Parameter as NotifyString), true);
+            Core.OpenFile(e.Parameter as NotifyString, true);
         }
         private void OpenHistoryMenuItem_Item_Click(object sender, ExecutedRoutedEventArgs e)
         {
-            Core.OpenPath((string)(e.Parameter as NotifyString), true);
+            Core.OpenPath(e.Parameter as NotifyString, true);
         }
 
         private void CloseExplorerContextMenu_CloseAllExplorers_Click(object sender, RoutedEventArgs e)

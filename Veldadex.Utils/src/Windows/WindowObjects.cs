@@ -56,7 +56,7 @@ namespace Veldadex.Utils.Windows {
             // Restores the window only when it is minimized, so a maximized window stays
             // maximized.
             if (User32Native.IsIconic(HWnd)) {
-                User32Native.ShowWindow(HWnd, 4);
+                User32Native.ShowWindow(HWnd, (int)User32.ShowWindowCommands.SHOWNOACTIVATE);
             }
             return User32Native.SetForegroundWindow(HWnd);
         }
@@ -64,7 +64,7 @@ namespace Veldadex.Utils.Windows {
             if (!IsWindow) {
                 return false;
             }
-            return User32Native.ShowWindow(HWnd, 7);
+            return User32Native.ShowWindow(HWnd, (int)User32.ShowWindowCommands.SHOWMINNOACTIVE);
         }
         public void SetWindowPlacement(User32.WindowPlacement val) =>
             User32.SetWindowPlacement(HWnd, val);

@@ -112,7 +112,7 @@ namespace Veldadex.Utils.Windows {
         /// Walks up parents until it finds a Form; gives null when there is none.
         /// </summary>
         public static System.Windows.Forms.Form GetParentForm(this System.Windows.Forms.Control control) => control switch {
-            null => (System.Windows.Forms.Form)null,
+            null => null,
             _ => control.Parent as System.Windows.Forms.Form ?? control.Parent.GetParentForm()
         };
     }
@@ -123,7 +123,7 @@ namespace Veldadex.Utils.Windows {
         /// null.
         /// </summary>
         public static Window GetParentWindow(this FrameworkElement element) => element switch {
-            null => (Window)null,
+            null => null,
             _ => element.Parent as Window ?? (element.Parent as FrameworkElement).GetParentWindow()
         };
 
