@@ -101,13 +101,13 @@ namespace ExplorerSupporter
             // and only real arrivals and departures are reported.
             this.ExplorerManager = new WindowObjectManager(WindowGetter.GetExplorers, (sender, e) =>
             {
-                WindowObject[] newItems = DataContext.Items.Select(item => item.Window).ToArray();
+                WindowObject[] listedWindows = DataContext.Items.Select(item => item.Window).ToArray();
                 WindowObject[] explorers = this.ExplorerManager.Items.ToArray();
-                WindowObject[] deletedWindows = newItems
+                WindowObject[] deletedWindows = listedWindows
                     .Except(explorers, WindowObject.HWndEqualityComparer)
                     .ToArray();
                 WindowObject[] addedWindows = explorers
-                    .Except(newItems, WindowObject.HWndEqualityComparer)
+                    .Except(listedWindows, WindowObject.HWndEqualityComparer)
                     .ToArray();
 
                 // Removal comes before the text refresh so closed windows are not queried, and

@@ -41,7 +41,7 @@ namespace ExplorerSupporter
 
         private Point windowMoveStartPos = new Point();
         /// <summary>
-        /// Number of browser windows requested but not yet seen in an item update; OnUpdateItems
+        /// Number of Explorer windows requested but not yet seen in an item update; OnUpdateItems
         /// selects that many new items.
         /// </summary>
         private int newExplorerCount = 0;
@@ -94,7 +94,7 @@ namespace ExplorerSupporter
         {
             e.Handled = true;
             // Shift or Ctrl switches a drop to Copy, which opens the paths in place; otherwise
-            // Link opens new browser windows.
+            // Link opens new Explorer windows.
             e.Effects = e.Data.GetDataPresent(DataFormats.FileDrop, true) == true
                 ? IsShiftKeyDown || IsCtrlKeyDown ? DragDropEffects.Copy : DragDropEffects.Link
                 : DragDropEffects.None;

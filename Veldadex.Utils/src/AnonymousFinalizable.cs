@@ -32,8 +32,8 @@ namespace Veldadex.Utils
         {
             // The field is swapped to null, so only the first Dispose call disposes the wrapped
             // object. Later calls and the finalizer do nothing.
-            var order = Interlocked.CompareExchange(ref this.disposable, null, this.disposable);
-            order?.Dispose();
+            var target = Interlocked.CompareExchange(ref this.disposable, null, this.disposable);
+            target?.Dispose();
             // After an explicit Dispose, the finalizer no longer runs.
             GC.SuppressFinalize(this);
         }

@@ -538,7 +538,7 @@ namespace Veldadex.Utils
             if (!IsValidKey(key)) throw new ArgumentException("Invalid key.", "key");
 
             // 逆順で検索。後の値を取得するため
-            Line lastValidSection = null;    // 最後の一番近いセクション
+            Line lastValidKeyValue = null;    // 最後の一番近いキー行
             // The scan runs backward, so the last key line of the last matching section wins. A
             // key line before any section header is never returned.
             for (var itr = Lines.Last; itr != null; itr = itr.Previous)
@@ -547,21 +547,21 @@ namespace Veldadex.Utils
                 {
                     case Line.LineType.Section:
                         // セクションが変わる場合
-                        if (lastValidSection?.Key == key && itr.Value.Section == section)
+                        if (lastValidKeyValue?.Key == key && itr.Value.Section == section)
                         {
-                            return lastValidSection.Value;
+                            return lastValidKeyValue.Value;
                         }
                         // The remembered line is reset at every header, so a key under one section
                         // never matches a header above it.
-                        lastValidSection = null;
+                        lastValidKeyValue = null;
                         break;
 
                     case Line.LineType.KeyValue:
                         // The first line met going backward is the key's last line in this
                         // section; earlier lines of the same key do not replace it.
-                        if (itr.Value.Key == key && lastValidSection == null)
+                        if (itr.Value.Key == key && lastValidKeyValue == null)
                         {
-                            lastValidSection = itr.Value;
+                            lastValidKeyValue = itr.Value;
                         }
                         break;
                 }

@@ -21,9 +21,9 @@ namespace Veldadex.Utils.Windows.Native {
             }.ToReadOnlyDictionary(); 
  
         public static string SHGetKnownFolderPath(KnownFolder folder) {
-            var Guid = KnownFolderGuids[folder];
+            var folderId = KnownFolderGuids[folder];
             return Shell32Native.SHGetKnownFolderPath(
-                in Guid, 0, IntPtr.Zero
+                in folderId, 0, IntPtr.Zero
             );
         }
     }
