@@ -7,8 +7,8 @@ using Xunit;
 namespace ExplorerSupporter.Tests
 {
     /// <summary>
-    /// ConfigFile on its own and onto ExplorerSupporterConfig, as the program loads (P1) and saves
-    /// (P13) its ini file.
+    /// ConfigFile on its own and onto ExplorerSupporterConfig, as the program loads and saves its
+    /// ini file.
     /// </summary>
     public class ConfigFileTests : IDisposable
     {

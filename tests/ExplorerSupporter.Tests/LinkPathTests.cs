@@ -7,7 +7,7 @@ using Xunit;
 namespace ExplorerSupporter.Tests
 {
     /// <summary>
-    /// Windows.GetLinkPath, which a dropped shortcut goes through (P7).
+    /// Windows.GetLinkPath, which a dropped shortcut goes through.
     /// </summary>
     public class LinkPathTests : IDisposable
     {

@@ -12,7 +12,6 @@ using System.Windows;
 using System.Windows.Interop;
 using System.Windows.Media;
 using System.Windows.Markup;
-using System.Windows.Media;
 using System.Windows.Data;
 
 namespace Veldadex.Utils.Windows {
